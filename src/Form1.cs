@@ -147,10 +147,8 @@ namespace vspainter
 								    for (int j=0; j<240; j++) 
 								    {
 									    color = VsGraph.VsGetPixelFromSpriteRaw(Data[0], j,i);
-									    // Row i goes to row 320 - i, so row 0 lands on 320 and row
-									    // 319 on 1; the result sits one row lower than an exact
-									    // mirror.
-									    VsGraph.VsPutPixel(j,320 - i, color);
+									    // Row i goes to row 319 - i, an exact mirror.
+									    VsGraph.VsPutPixel(j,319 - i, color);
 								    }
 							    }
 						    }
@@ -161,7 +159,7 @@ namespace vspainter
 								    for (int j=0; j<240; j++) 
 								    {
 									    color = VsGraph.VsGetPixelFromSpriteRaw(Data[0], j,i);
-									    VsGraph.VsPutPixel(j, 240 - i, color);
+									    VsGraph.VsPutPixel(j, 239 - i, color);
 								    }
 							    }
 						    }
