@@ -166,31 +166,20 @@ namespace vspainter
             }
         }
 
-        static readonly int[] DragPoint = { 60, 80, 63, 83, 66, 86, 69, 89, 72, 92, 75, 95 };
-
         [Fact]
-        public void DistortionOkWarpsNearTheMovedPointOnly()
+        public void DistortionCancelLeavesThePictureAndOkWarpsNearTheMovedPointOnly()
         {
             using (Painter p = new Painter())
             {
+                int[] drag = { 60, 80, 63, 83, 66, 86, 69, 89, 72, 92, 75, 95 };
                 p.Fill((x, y) => x % 10 == 0 ? 0 : 0xFFFF);
                 int[] before = (int[])p.Data[0].Pixels.Clone();
-                p.TapModal(110, 310, DragPoint, new[] { 220, 310 });
+                p.TapModal(110, 310, drag, new[] { 175, 310 });
+                Assert.Equal(before, p.Data[0].Pixels);
+                p.TapModal(110, 310, drag, new[] { 220, 310 });
                 Assert.Contains(Enumerable.Range(0, before.Length), i => i % 240 >= 40 && i % 240 < 90 && i / 240 >= 60 && i / 240 < 110 && p.Data[0].Pixels[i] != before[i]);
                 Assert.All(Enumerable.Range(0, before.Length).Where(i => i % 240 >= 100 || i / 240 >= 130), i => Assert.Equal(before[i], p.Data[0].Pixels[i]));
                 Assert.DoesNotContain(0xF800, p.Data[0].Pixels);
-            }
-        }
-
-        [Fact]
-        public void DistortionCancelLeavesThePicture()
-        {
-            using (Painter p = new Painter())
-            {
-                p.Fill((x, y) => x % 10 == 0 ? 0 : 0xFFFF);
-                int[] before = (int[])p.Data[0].Pixels.Clone();
-                p.TapModal(110, 310, DragPoint, new[] { 175, 310 });
-                Assert.Equal(before, p.Data[0].Pixels);
             }
         }
 
