@@ -107,7 +107,7 @@ namespace vspainter
         }
 
         [Fact]
-        public void FlipXMirrorsAndFlipYTwiceGivesThePictureBack()
+        public void FlipXMirrorsAndFlipYMirrorsTheTallAndTheSquarePicture()
         {
             using (Painter p = new Painter())
             {
@@ -121,6 +121,9 @@ namespace vspainter
                 Assert.Equal(Enumerable.Range(0, before.Length).Select(i => flippedX[(319 - i / 240) * 240 + i % 240]), p.Data[0].Pixels);
                 p.Stroke(33, 92);
                 Assert.Equal(flippedX, p.Data[0].Pixels);
+                p.squared_y = 80;
+                p.Stroke(33, 92);
+                Assert.Equal(Enumerable.Range(0, 240 * 240).Select(i => flippedX[(239 - i / 240) * 240 + i % 240]), p.Data[0].Pixels.Take(240 * 240));
             }
         }
 
